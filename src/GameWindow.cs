@@ -50,10 +50,8 @@ namespace SpinningPyramid {
 			base.Initialize();
 		}
 		
-		protected override void UnloadGraphicsContent(bool unloadAllContent) {
-			if (unloadAllContent) {
-				content.Unload();
-			}
+		protected override void UnloadContent() {
+			content.Unload();
 		}
 		
 		protected override void Update(GameTime gameTime) {
