@@ -27,7 +27,7 @@ namespace SpinningPyramid {
 			graphics = new GraphicsDeviceManager(this);
 			IsMouseVisible = true;
 
-			Window.Title = String.Format("Elephant Samples: A Pyramid");
+			Window.Title = "Elephant Samples: A Pyramid";
 
 			// Note for readers:
 			// The sample architecture is for demonstration.
@@ -43,7 +43,7 @@ namespace SpinningPyramid {
 			// Entities are created before base.Initialize so their components initialize and load
 			// content with the game.
 			var camera = scene.Factory.Create<Entity>("A Camera", new LookAtCamera());
-			var pyramid = scene.Factory.Create<Entity>("A Pyramid", new Spinner(), new PyramidRenderer());
+			scene.Factory.Create<Entity>("A Pyramid", new Spinner(), new PyramidRenderer());
 
 			// Set after creation so the dependency-added Transform exists to receive it.
 			camera.Find<Transform>().Position = new Vector3(0.0f, 2.0f, 15.0f);
