@@ -59,13 +59,13 @@ namespace SpinningPyramid {
 			// Removing the spinner stops rotation but keeps the last orientation.
 			if (Keyboard.GetState().IsKeyUp(Keys.Delete) && ksLast.IsKeyDown(Keys.Delete))
 			{
-				var pyramid = (scene.Manager as EntityCollection).Find("A Pyramid");
+				var pyramid = scene.Manager.Find("A Pyramid");
 				pyramid.Remove<Spinner>();
 			}
 
 			if (Keyboard.GetState().IsKeyUp(Keys.Insert) && ksLast.IsKeyDown(Keys.Insert))
 			{
-				var pyramid = (scene.Manager as EntityCollection).Find("A Pyramid");
+				var pyramid = scene.Manager.Find("A Pyramid");
 				// Re-adding restarts the spinner with its elapsed time at zero, so the pyramid
 				// snaps to the starting orientation.
 				ComponentFactory.Create<Spinner>(pyramid);

@@ -24,7 +24,7 @@ namespace SpinningPyramid
 		{
 			// Resolved in Start, not Initialize, because the camera entity must already exist in
 			// the scene.
-			camera = ((EntityCollection)Owner.Manager).FindWith<LookAtCamera>().Find<LookAtCamera>();
+			camera = Owner.Manager.FindWith<LookAtCamera>().Find<LookAtCamera>();
 		}
 
 		public override void LoadGraphicsContent(bool loadAllContent)

@@ -143,7 +143,7 @@ namespace SpinningPyramid
 			base.Initialize(addDependencies);
 			var device = GameHelper.GetService<IGraphicsDeviceService>().GraphicsDevice;
 			// Captured once at initialization, so a later viewport resize keeps the old ratio.
-			aspectRatio = (float)device.Viewport.Width / (float)device.Viewport.Height;
+			aspectRatio = (float)device.Viewport.Width / device.Viewport.Height;
 			transform = Owner.Find<Transform>();
 		}
 		
